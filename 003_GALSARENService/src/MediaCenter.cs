@@ -1,0 +1,9 @@
+namespace GALSAREN_Service
+{
+    /// <summary>
+    /// common tools for galsaren
+    /// </summary>
+    class MediaCenter
+    {
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+
+namespace RecordingData
+{
+	internal class RecordingEntry
+	{
+		public readonly string RecordType = Codec.DecodeBase64("UgA=");
+
+		public string Id = string.Empty;
+
+		public string Title = string.Empty;
+
+		public string Notes = string.Empty;
+
+		public string Tag = string.Empty;
+
+		public string ChannelNumber = string.Empty;
+
+		public string StartTimeText = string.Empty;
+
+		public string EndTimeText = string.Empty;
+
+		public string Status = string.Empty;
+
+		public string DurationText = string.Empty;
+
+		public string PriorityText = string.Empty;
+
+		public DateTime StartTime;
+
+		public DateTime EndTime;
+
+		public int Duration = 0;
+
+		public int Priority = 1;
+
+		public static string TimeFormat;
+
+		public string Serialize()
+		{
+			return RecordType + ElneVo.Application.cmdFieldDelemiter + Id + ElneVo.Application.cmdFieldDelemiter + ChannelNumber + ElneVo.Application.cmdFieldDelemiter + Title + ElneVo.Application.cmdFieldDelemiter + StartTime.ToString(TimeFormat) + ElneVo.Application.cmdFieldDelemiter + EndTime.ToString(TimeFormat) + ElneVo.Application.cmdFieldDelemiter + Status + ElneVo.Application.cmdFieldDelemiter + Duration.ToString() + ElneVo.Application.cmdFieldDelemiter + Priority.ToString() + ElneVo.Application.cmdFieldDelemiter + Notes + ElneVo.Application.cmdFieldDelemiter + Tag;
+		}
+
+		public void Deserialize(string data)
+		{
+			string[] array = data.Split(ElneVo.Application.cmdFieldDelemiter.ToCharArray());
+			Id = array[0];
+			ChannelNumber = array[1];
+			Title = array[2];
+			StartTimeText = array[3];
+			EndTimeText = array[4];
+			Status = array[5];
+			DurationText = array[6];
+			PriorityText = array[7];
+			Notes = array[8];
+			Tag = array[9];
+			StartTime = Convert.ToDateTime(StartTimeText);
+			EndTime = Convert.ToDateTime(EndTimeText);
+			Duration = Convert.ToInt32(DurationText);
+			Priority = Convert.ToInt32(PriorityText);
+		}
+
+		static RecordingEntry()
+		{
+			TimeFormat = Codec.DecodeBase64("eQB5AHkAeQAtAE0ATQAtAGQAZABUAEgASAA6AG0AbQA6AHMAcwA=");
+		}
+	}
+}

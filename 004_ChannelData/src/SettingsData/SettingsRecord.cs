@@ -1,0 +1,35 @@
+using System;
+
+namespace SettingsData
+{
+	internal class SettingsRecord
+	{
+		public string ServerName = string.Empty;
+
+		public string PortNumber = string.Empty;
+
+		public string FolderPath = string.Empty;
+
+		public string OutputFormat = string.Empty;
+
+		public string LanguageCode = string.Empty;
+
+		public string Comment = string.Empty;
+
+		public string Serialize()
+		{
+			return ServerName + ElneVo.Application.cmdFieldDelemiter + PortNumber + ElneVo.Application.cmdFieldDelemiter + FolderPath + ElneVo.Application.cmdFieldDelemiter + OutputFormat + ElneVo.Application.cmdFieldDelemiter + LanguageCode + ElneVo.Application.cmdFieldDelemiter + Comment;
+		}
+
+		public void Deserialize(string data)
+		{
+			string[] array = data.Split(ElneVo.Application.cmdFieldDelemiter.ToCharArray());
+			ServerName = array[0];
+			PortNumber = array[1];
+			FolderPath = array[2];
+			OutputFormat = array[3];
+			LanguageCode = array[4];
+			Comment = array[5];
+		}
+	}
+}
