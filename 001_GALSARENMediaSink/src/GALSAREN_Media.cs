@@ -187,10 +187,9 @@ namespace GALSAREN_MediaSink
                 object property = properties[i];
 
                 // Compares only against the previous pair seen by this session. An identical
-                // repeat stops the rest of the batch, not just this entry, because it returns
-                // instead of continuing.
+                // repeat skips this entry only; the rest of the batch is still handled.
                 if (tag.ToString() == _lastTag && property.ToString() == _lastProperty)
-                    return;
+                    continue;
 
                 // Saves the pair before filtering, so later duplicates are suppressed even when
                 // this pair is not forwarded.

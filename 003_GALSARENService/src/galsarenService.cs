@@ -102,12 +102,6 @@ namespace GALSAREN_Service
             // start udp listener
             startUDPlistener();
 
-            // reset available update version
-            Settings.setAvailableUpdateVersion(String.Empty);
-
-            // reset update path
-            Settings.setAvailableUpdatePath(String.Empty);
-
             // set the proxy server
             autoUpdate.SetProxyServer(Settings.getProxy());
 
@@ -133,6 +127,12 @@ namespace GALSAREN_Service
                     Settings.setUpdateErrorCounter(Settings.getUpdateErrorCounter() + 1);
                 }
             }
+
+            // reset available update version
+            Settings.setAvailableUpdateVersion(String.Empty);
+
+            // reset update path
+            Settings.setAvailableUpdatePath(String.Empty);
 
             // set service running flag
             shutDownService = false;

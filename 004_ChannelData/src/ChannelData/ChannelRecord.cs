@@ -1,4 +1,4 @@
-using ElneVo;
+using GALSAREN_Service_Remoting;
 using Microsoft.MediaCenter.Guide;
 using System;
 
@@ -56,12 +56,12 @@ namespace ChannelData
 
 		public string Serialize()
 		{
-			return RecordType + Application.cmdFieldDelemiter + ProgramId + Application.cmdFieldDelemiter + ChannelNumber + Application.cmdFieldDelemiter + StartTime.ToString(TimeFormat) + Application.cmdFieldDelemiter + EndTime.ToString(TimeFormat) + Application.cmdFieldDelemiter + Duration.TotalSeconds.ToString() + Application.cmdFieldDelemiter + ChannelName + Application.cmdFieldDelemiter + Genre + Application.cmdFieldDelemiter + IsRecording + Application.cmdFieldDelemiter + IsRecurring + Application.cmdFieldDelemiter + Status + Application.cmdFieldDelemiter + IsFavorite + Application.cmdFieldDelemiter + IsCompleted + Application.cmdFieldDelemiter + IsScheduled + Application.cmdFieldDelemiter + IsHidden + Application.cmdFieldDelemiter + Title + Application.cmdFieldDelemiter + Description + Application.cmdFieldDelemiter + Tag + Application.cmdFieldDelemiter + Notes;
+			return RecordType + Cmd.cmdFieldDelemiter + ProgramId + Cmd.cmdFieldDelemiter + ChannelNumber + Cmd.cmdFieldDelemiter + StartTime.ToString(TimeFormat) + Cmd.cmdFieldDelemiter + EndTime.ToString(TimeFormat) + Cmd.cmdFieldDelemiter + Duration.TotalSeconds.ToString() + Cmd.cmdFieldDelemiter + ChannelName + Cmd.cmdFieldDelemiter + Genre + Cmd.cmdFieldDelemiter + IsRecording + Cmd.cmdFieldDelemiter + IsRecurring + Cmd.cmdFieldDelemiter + Status + Cmd.cmdFieldDelemiter + IsFavorite + Cmd.cmdFieldDelemiter + IsCompleted + Cmd.cmdFieldDelemiter + IsScheduled + Cmd.cmdFieldDelemiter + IsHidden + Cmd.cmdFieldDelemiter + Title + Cmd.cmdFieldDelemiter + Description + Cmd.cmdFieldDelemiter + Tag + Cmd.cmdFieldDelemiter + Notes;
 		}
 
 		public void Deserialize(string data)
 		{
-			string[] array = data.Split(Application.cmdFieldDelemiter.ToCharArray());
+			string[] array = data.Split(Cmd.cmdFieldDelemiter.ToCharArray());
 			ProgramId = array[0];
 			ChannelNumber = array[1];
 			StartTimeText = array[2];

@@ -38,12 +38,12 @@ namespace RecordingData
 
 		public string Serialize()
 		{
-			return RecordType + ElneVo.Application.cmdFieldDelemiter + Id + ElneVo.Application.cmdFieldDelemiter + ChannelNumber + ElneVo.Application.cmdFieldDelemiter + Title + ElneVo.Application.cmdFieldDelemiter + StartTime.ToString(TimeFormat) + ElneVo.Application.cmdFieldDelemiter + EndTime.ToString(TimeFormat) + ElneVo.Application.cmdFieldDelemiter + Status + ElneVo.Application.cmdFieldDelemiter + Duration.ToString() + ElneVo.Application.cmdFieldDelemiter + Priority.ToString() + ElneVo.Application.cmdFieldDelemiter + Notes + ElneVo.Application.cmdFieldDelemiter + Tag;
+			return RecordType + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Id + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + ChannelNumber + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Title + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + StartTime.ToString(TimeFormat) + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + EndTime.ToString(TimeFormat) + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Status + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Duration.ToString() + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Priority.ToString() + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Notes + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Tag;
 		}
 
 		public void Deserialize(string data)
 		{
-			string[] array = data.Split(ElneVo.Application.cmdFieldDelemiter.ToCharArray());
+			string[] array = data.Split(GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter.ToCharArray());
 			Id = array[0];
 			ChannelNumber = array[1];
 			Title = array[2];

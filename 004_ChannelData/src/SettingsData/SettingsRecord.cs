@@ -18,12 +18,12 @@ namespace SettingsData
 
 		public string Serialize()
 		{
-			return ServerName + ElneVo.Application.cmdFieldDelemiter + PortNumber + ElneVo.Application.cmdFieldDelemiter + FolderPath + ElneVo.Application.cmdFieldDelemiter + OutputFormat + ElneVo.Application.cmdFieldDelemiter + LanguageCode + ElneVo.Application.cmdFieldDelemiter + Comment;
+			return ServerName + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + PortNumber + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + FolderPath + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + OutputFormat + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + LanguageCode + GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter + Comment;
 		}
 
 		public void Deserialize(string data)
 		{
-			string[] array = data.Split(ElneVo.Application.cmdFieldDelemiter.ToCharArray());
+			string[] array = data.Split(GALSAREN_Service_Remoting.Cmd.cmdFieldDelemiter.ToCharArray());
 			ServerName = array[0];
 			PortNumber = array[1];
 			FolderPath = array[2];
