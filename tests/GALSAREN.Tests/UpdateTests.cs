@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
@@ -116,31 +117,30 @@ namespace GALSAREN.Tests
             }
         }
 
-        [Fact]
-        public void ServerExit_RequestsServerInstall_WithoutAddin()
+        /// <summary>the event ids after a client's ServerExit while a downloaded update is pending</summary>
+        List<int> EventsAfterServerExit(params object[] registry)
         {
             site.Serve("v1.7.0", "GALSAREN Installer.exe");
-            using (ServiceRun run = StartChecking())
+            using (ServiceRun run = StartChecking(registry))
             {
                 run.WaitForMessage(Cmd.UpdateAvailable);
                 run.Client.Send(Cmd.ServerExit);
                 run.WaitForRegistry("UpdateStarted", "1");
                 ServiceRun.Assert(() => run.EventIds().Count == 2, "two events");
-                Assert.Equal(new[] { 1, 3 }, run.EventIds());
+                return run.EventIds();
             }
+        }
+
+        [Fact]
+        public void ServerExit_RequestsServerInstall_WithoutAddin()
+        {
+            Assert.Equal(new[] { 1, 3 }, EventsAfterServerExit());
         }
 
         [Fact]
         public void ServerExit_RequestsFullInstall_WithAddin()
         {
-            site.Serve("v1.7.0", "GALSAREN Installer.exe");
-            using (ServiceRun run = StartChecking("AddinVersion", "v1.0"))
-            {
-                run.WaitForMessage(Cmd.UpdateAvailable);
-                run.Client.Send(Cmd.ServerExit);
-                ServiceRun.Assert(() => run.EventIds().Count == 2, "two events");
-                Assert.Equal(new[] { 1, 2 }, run.EventIds());
-            }
+            Assert.Equal(new[] { 1, 2 }, EventsAfterServerExit("AddinVersion", "v1.0"));
         }
 
         [Fact]
