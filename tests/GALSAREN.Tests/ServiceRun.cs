@@ -99,9 +99,18 @@ namespace GALSAREN.Tests
         /// <summary>a registry value as the service stored it, null when absent</summary>
         public string Registry(string name)
         {
-            string xml = File.ReadAllText(keyFile);
-            System.Xml.XmlElement value = (System.Xml.XmlElement)new System.Xml.XmlDocument { InnerXml = xml }.SelectSingleNode("/values/value[@name='" + name + "']");
-            return value == null ? null : value.InnerText;
+            for (int tries = 1; ; tries++)
+            {
+                try
+                {
+                    System.Xml.XmlElement value = (System.Xml.XmlElement)new System.Xml.XmlDocument { InnerXml = File.ReadAllText(keyFile) }.SelectSingleNode("/values/value[@name='" + name + "']");
+                    return value == null ? null : value.InnerText;
+                }
+                catch (Exception e) when ((e is System.Xml.XmlException || e is IOException) && tries < 20)
+                {
+                    Thread.Sleep(50); // the service is rewriting the file
+                }
+            }
         }
 
         public void WaitForRegistry(string name, string value) { Assert(() => Registry(name) == value, "registry " + name + " = " + value); }
