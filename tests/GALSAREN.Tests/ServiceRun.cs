@@ -70,11 +70,18 @@ namespace GALSAREN.Tests
         public static void Assert(Func<bool> condition, string what, int seconds = 15)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition())
+            while (!Holds(condition, end))
             {
                 if (DateTime.Now > end) throw new Xunit.Sdk.XunitException("not seen in " + seconds + " s: " + what);
                 Thread.Sleep(100);
             }
+        }
+
+        /// <summary>a file that the service is writing may not read yet: that counts as false until the end</summary>
+        static bool Holds(Func<bool> condition, DateTime end)
+        {
+            try { return condition(); }
+            catch (Exception) when (DateTime.Now < end) { return false; }
         }
 
         public string Log
