@@ -26,8 +26,9 @@ namespace UpdateServer
                     string target = reader.ReadLine().Split(' ')[1];
                     while (!String.IsNullOrEmpty(reader.ReadLine())) { } // headers
                     string file = Path.Combine(args[0], target.Substring(target.LastIndexOf('/') + 1));
-                    byte[] body = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
-                    string status = File.Exists(file) ? "200 OK" : "404 Not Found";
+                    bool found = File.Exists(file);
+                    byte[] body = found ? File.ReadAllBytes(file) : new byte[0];
+                    string status = found ? "200 OK" : "404 Not Found";
                     byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                     stream.Write(head, 0, head.Length);
                     stream.Write(body, 0, body.Length);
