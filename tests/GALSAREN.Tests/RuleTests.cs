@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Threading;
 using GALSAREN_Service;
@@ -43,16 +42,13 @@ namespace GALSAREN.Tests
         [Fact]
         public void ProcessMonitor_RaisesStartedAndExited()
         {
-            // a short-lived process of this test's own, under a name nothing else runs
-            string program = Path.Combine(Path.GetTempPath(), "gsmonitortest");
-            File.Copy("/bin/sleep", program, true);
             ManualResetEvent started = new ManualResetEvent(false), exited = new ManualResetEvent(false);
             ProcessMonitor monitor = new ProcessMonitor();
             monitor.ProcessHasStarted += (sender, e) => { if (e.Value == "gsmonitortest") started.Set(); };
             monitor.ProcessHasExited += (sender, e) => exited.Set();
             monitor.StartMonitor("gsmonitortest");
 
-            Process process = Process.Start(program, "2");
+            Process process = ServiceRun.StartProcessNamed("gsmonitortest", 2); // a name nothing else runs
             Assert.True(started.WaitOne(5000));
             Assert.False(exited.WaitOne(0));
             Assert.True(exited.WaitOne(5000));

@@ -131,6 +131,14 @@ namespace GALSAREN.Tests
                 .Select(f => Convert.ToInt32(File.ReadAllLines(f)[0].Replace("InstanceID: ", String.Empty))).ToList();
         }
 
+        /// <summary>a short-lived process of this test's own (sleep), running under the given name</summary>
+        public static Process StartProcessNamed(string name, int seconds)
+        {
+            string program = Path.Combine(Path.GetTempPath(), name);
+            File.Copy("/bin/sleep", program, true);
+            return Process.Start(program, seconds.ToString());
+        }
+
         /// <summary>sends a UDP text to 127.0.0.1:36100, gives the answer or null</summary>
         public static string Udp(string text)
         {

@@ -186,9 +186,7 @@ namespace GALSAREN.Tests
         [Fact]
         public void Restart_AfterAddinInstall_KillsMsasAndRequestsStart()
         {
-            string program = Path.Combine(Path.GetTempPath(), "ehmsas");
-            File.Copy("/bin/sleep", program, true);
-            Process msas = Process.Start(program, "60");
+            Process msas = ServiceRun.StartProcessNamed("ehmsas", 60);
             using (ServiceRun run = new ServiceRun("UpdateStarted", 1, "UpdateActions", 2, "ServerVersion", "v1.6.5"))
             {
                 Assert.True(msas.WaitForExit(10000));
