@@ -3,6 +3,8 @@
 // Listens on 127.0.0.1:<port> and answers each GET with the file of <folder> named by the last
 // segment of the requested path (404 when there is none). The service reaches it through its
 // Proxy setting, so requests arrive as "GET http://updates.example/autoUpdate.php HTTP/1.1".
+// Each answer closes its connection and says so as a proxy too (Proxy-Connection): Mono keeps a
+// proxy connection for its next request otherwise, and that request fails when the close comes.
 using System;
 using System.IO;
 using System.Net;
@@ -29,7 +31,7 @@ namespace UpdateServer
                     bool found = File.Exists(file);
                     byte[] body = found ? File.ReadAllBytes(file) : new byte[0];
                     string status = found ? "200 OK" : "404 Not Found";
-                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n");
                     stream.Write(head, 0, head.Length);
                     stream.Write(body, 0, body.Length);
                     Console.WriteLine(status + ": " + target);
