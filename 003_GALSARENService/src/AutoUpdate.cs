@@ -57,7 +57,7 @@ namespace GALSAREN_Service
                 string version = updateString[0];
                 string downloadUrl = updateString[1];
 
-                zipFile = Path.Combine(appData, downloadUrl);
+                zipFile = Path.Combine(appData, Path.GetFileName(downloadUrl));
                 if (File.Exists(zipFile)) File.Delete(zipFile);
 
                 WebClient client = new WebClient();
@@ -124,14 +124,16 @@ namespace GALSAREN_Service
                 request.MediaType = "HTTP/1.1";
                 request.ContentType = "text/xml";
                 if (proxyServer != string.Empty) request.Proxy = new WebProxy(proxyServer);
-                HttpWebResponse httpWebResponse = (HttpWebResponse)request.GetResponse();
-                StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), System.Text.Encoding.UTF8);
-                string txt = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReader.Dispose();
+                using (HttpWebResponse httpWebResponse = (HttpWebResponse)request.GetResponse())
+                {
+                    StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), System.Text.Encoding.UTF8);
+                    string txt = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReader.Dispose();
 
-                string[] arr = txt.Split(";".ToCharArray());
-                return arr;
+                    string[] arr = txt.Split(";".ToCharArray());
+                    return arr;
+                }
             }
             catch (Exception ex)
             {

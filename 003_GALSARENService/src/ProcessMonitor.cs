@@ -9,7 +9,7 @@ namespace GALSAREN_Service
         public event EventHandler<ProcessMonitorEventArgs<String>> ProcessHasStarted;
         public event EventHandler<ProcessMonitorEventArgs<String>> ProcessHasExited;
         private String processName = String.Empty;
-        private bool stopMonitor = false;
+        private volatile bool stopMonitor = false;
 
         public ProcessMonitor()
         {
@@ -26,6 +26,7 @@ namespace GALSAREN_Service
         public void StartMonitor(String ProcessName)
         {
             processName = ProcessName;
+            stopMonitor = false;
 
             Thread thrMonitor = new Thread(Monitor_Thread);
             thrMonitor.IsBackground = true;
@@ -45,8 +46,6 @@ namespace GALSAREN_Service
 
         private void Monitor_Thread()
         {
-            stopMonitor = false;
-
             while (!stopMonitor)
             {
                 Process[] p = Process.GetProcessesByName(processName);
@@ -61,6 +60,7 @@ namespace GALSAREN_Service
                 this.ProcessHasStarted(this, new ProcessMonitorEventArgs<String>(this.processName));
                 p[0].WaitForExit();
                 this.ProcessHasExited(this, new ProcessMonitorEventArgs<String>(this.processName));
+                foreach (Process process in p) process.Dispose();
             }
         }
         

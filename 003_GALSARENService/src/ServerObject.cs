@@ -22,20 +22,31 @@ namespace GALSAREN_Service
 
         public void _login(IClient client)
         {
-            _clients.Add(client._guid, client);
+            lock (_clients) _clients.Add(client._guid, client);
         }
 
         public void _logout(IClient client)
         {
-            _clients.Remove(client._guid);
+            lock (_clients) _clients.Remove(client._guid);
         }
 
         public bool _sendText(string text, IClient client)
         {
-            foreach (IClient c in _clients.Values)
+            IClient[] clients;
+            lock (_clients)
             {
-                if (c._guid != client._guid)
-                    c._setText(text);
+                clients = new IClient[_clients.Count];
+                _clients.Values.CopyTo(clients, 0);
+            }
+            foreach (IClient c in clients)
+            {
+                // a client that dropped without logging out throws; the others still get the text
+                try
+                {
+                    if (c._guid != client._guid)
+                        c._setText(text);
+                }
+                catch { }
             }
 
             return true;

@@ -203,7 +203,7 @@ namespace GALSAREN_Service
 
                         try
                         {
-                            remoteCommands.RemoveAt(0);
+                            lock (remoteCommands) remoteCommands.RemoveAt(0);
                         }
                         catch { }
                     }
@@ -274,7 +274,7 @@ namespace GALSAREN_Service
             client.Clean();
             server.Clean();
 
-            remoteCommands.Clear();
+            lock (remoteCommands) remoteCommands.Clear();
 
             log("remoting stopped", EventLogEntryType.Information);
         }
@@ -295,7 +295,7 @@ namespace GALSAREN_Service
                 log("server: " + e.Message, EventLogEntryType.Information);
 
             // store command in stack
-            remoteCommands.Add(e.Message);
+            lock (remoteCommands) remoteCommands.Add(e.Message);
         }
 
         private void client_Error(Object sender, MessageEventArgs e)
@@ -560,7 +560,7 @@ namespace GALSAREN_Service
             {
                 if (logLevel == EventLogEntryType.Information || logLevel == EventLogEntryType.Error && type == EventLogEntryType.Error)
                 {
-                    logList.Add(text);
+                    lock (logList) logList.Add(text);
                 }
             }
         }
@@ -571,7 +571,7 @@ namespace GALSAREN_Service
             {
                 if (logLevel == EventLogEntryType.Information || logLevel == EventLogEntryType.Error && type == EventLogEntryType.Error)
                 {
-                    logList.Add(ex.ToString() + Environment.NewLine + ex.StackTrace);
+                    lock (logList) logList.Add(ex.ToString() + Environment.NewLine + ex.StackTrace);
                 }
             }
         }
@@ -622,7 +622,7 @@ namespace GALSAREN_Service
                         sw.Flush();
                         sw.Close();
                     }
-                    logList.RemoveAt(0);
+                    lock (logList) logList.RemoveAt(0);
                 }
 
                 Thread.CurrentThread.Join(100);

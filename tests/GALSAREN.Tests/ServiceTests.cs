@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Threading;
 using GALSAREN_Service_Remoting;
 using Xunit;
@@ -25,6 +26,19 @@ namespace GALSAREN.Tests
             service.WaitForLog("server: hub test");
             Thread.Sleep(500);
             Assert.Equal(0, service.MessageCount("hub test"));
+        }
+
+        [Fact]
+        public void Hub_GoesOnAfterAClientDropsWithoutLogout()
+        {
+            Process dropped = Process.Start(new ProcessStartInfo("mono", "RemoteClientExample.exe ServerExit") { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
+            service.WaitForLog("server: " + Cmd.ServerExit);
+            dropped.Kill();
+            bool failed = false;
+            service.Client.Error += (sender, e) => failed = true;
+            service.Client.Send("after drop");
+            Assert.False(failed);
+            service.WaitForLog("server: after drop");
         }
 
         [Fact]

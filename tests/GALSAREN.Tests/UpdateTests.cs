@@ -34,11 +34,11 @@ namespace GALSAREN.Tests
             return port;
         }
 
-        /// <summary>serves version;zipname and a zip holding one empty file</summary>
-        public void Serve(string version, string fileInZip)
+        /// <summary>serves version;zipname, the name under a folder of the site if given, and a zip holding one empty file</summary>
+        public void Serve(string version, string fileInZip, string siteFolder = "")
         {
             string zipName = "galsaren_" + version + ".zip";
-            File.WriteAllText(Path.Combine(Folder, "autoUpdate.php"), version + ";" + zipName);
+            File.WriteAllText(Path.Combine(Folder, "autoUpdate.php"), version + ";" + siteFolder + zipName);
             File.Delete(Path.Combine(Folder, zipName));
             using (ZipArchive zip = ZipFile.Open(Path.Combine(Folder, zipName), ZipArchiveMode.Create))
                 zip.CreateEntry(fileInZip);
@@ -67,10 +67,11 @@ namespace GALSAREN.Tests
         [Fact]
         public void Check_DownloadsAndAnnouncesTheUpdate()
         {
-            site.Serve("v1.7.0", "galsaren INSTALLER.exe");
+            site.Serve("v1.7.0", "galsaren INSTALLER.exe", "zips/");
             using (ServiceRun run = StartChecking())
             {
                 run.WaitForMessage(Cmd.UpdateAvailable);
+                Assert.True(File.Exists(Path.Combine(ServiceRun.AppData, "galsaren_v1.7.0.zip"))); // the download stays in the data folder
                 Assert.Equal("v1.7.0", run.Registry("UpdateVersion"));
                 Assert.Equal(Path.Combine(ServiceRun.AppData, "update", "galsaren INSTALLER.exe"), run.Registry("UpdatePath"));
 
