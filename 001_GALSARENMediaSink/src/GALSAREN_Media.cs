@@ -156,7 +156,7 @@ namespace GALSAREN_MediaSink
     /// <summary>
     /// Each Media Center user gets this Session. This handles all communication from and to the users MC
     /// </summary>
-    [Guid("B9D37E84-6F9F-4c4e-B98C-31720B10C849"), ComVisible(true)]
+    [Guid("55AD90F9-095F-4532-84D6-7BD4C1E423A5"), ComVisible(true)]
     [Serializable]
     public class Session : IMediaStatusSession
     {

@@ -60,6 +60,7 @@ namespace GALSAREN.Tests
         [Fact]
         public void NewSession_IsAnnouncedToServer()
         {
+            Assert.NotEqual(typeof(MediaStatusSink).GUID, typeof(Session).GUID); // the host creates the sink by its own CLSID
             OpenWindows(Server, MessageForm);
             new MediaStatusSink().CreateSession();
             WaitForLines(Server, "m-1" + Sep + "GALSAREN_MEDIASINK" + Sep + "v1.3");
