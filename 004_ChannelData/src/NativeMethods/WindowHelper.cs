@@ -97,6 +97,10 @@ namespace NativeMethods
 
 		public static void SendKeysToWindow(string windowTitle, string keys)
 		{
+			if (FindWindow(null, windowTitle) == IntPtr.Zero)
+			{
+				return;
+			}
 			if (Control.IsKeyLocked(Keys.Capital))
 			{
 				KeybdEvent(20, 69, 1u, UIntPtr.Zero);
