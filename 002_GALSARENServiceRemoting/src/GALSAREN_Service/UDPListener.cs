@@ -66,7 +66,7 @@ namespace GALSAREN_Service
                                     server.Send(bytesStartup, bytesStartup.Length);
                                 }
                             }
-                        } catch { Thread.CurrentThread.Join(1000); }
+                        } catch (Exception ex) { Console.WriteLine("udp listener: " + ex.Message); Thread.CurrentThread.Join(1000); }
                     }
             }
             catch (Exception) { } // gets thrown when the tread gets killed - dont need any error handling there!

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
@@ -24,7 +25,7 @@ namespace GALSAREN_Service_Remoting
             {
                 fwpolicy2 = (NetFwTypeLib.INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 
-                foreach (NetFwTypeLib.INetFwRule r in fwpolicy2.Rules) // remove old entry BEFORE ADDING NEW ONE
+                foreach (NetFwTypeLib.INetFwRule r in fwpolicy2.Rules.Cast<NetFwTypeLib.INetFwRule>().ToList()) // remove old entry BEFORE ADDING NEW ONE
                 {
                     if (r.Name == "GALSAREN Server")
                     {
@@ -95,7 +96,7 @@ namespace GALSAREN_Service_Remoting
         public static bool IsLocalIP(IPAddress ip)
         {
             string addr = ip.ToString();
-            if (addr.StartsWith("10.") || addr.StartsWith("172.16.") || addr.StartsWith("192.168.") || addr.StartsWith("169.254.") || addr.StartsWith("127."))
+            if (addr.StartsWith("10.") || Regex.IsMatch(addr, @"^172\.(1[6-9]|2[0-9]|3[01])\.") || addr.StartsWith("192.168.") || addr.StartsWith("169.254.") || addr.StartsWith("127."))
             {
                 return true;
             }
@@ -203,6 +204,7 @@ namespace GALSAREN_Service_Remoting
             try
             {
                 if (isConnected) return;
+                if (clientChannel != null) Disconnect(); // a failed attempt left its channel registered
                 BinaryServerFormatterSinkProvider surrogateProvider = new BinaryServerFormatterSinkProvider();
                 surrogateProvider.TypeFilterLevel = TypeFilterLevel.Low;
                 BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
@@ -292,7 +294,7 @@ namespace GALSAREN_Service_Remoting
     {
         Guid guid;
         string nick;
-        static RemoteClient myParent;
+        RemoteClient myParent;
 
         public string _nick
         {
