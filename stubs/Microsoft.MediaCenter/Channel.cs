@@ -1,5 +1,5 @@
 // Stand-in for the media centre SDK's guide channel type (Microsoft.MediaCenter.Guide.Channel),
-// which no registry serves. The records in 004_ChannelData only hold a reference to it; no member
+// which no registry serves. The records in ChannelData only hold a reference to it; no member
 // of it is called.
 namespace Microsoft.MediaCenter.Guide
 {
