@@ -48,12 +48,12 @@ namespace GALSAREN_MediaSink
             // synchronous SendMessage to a slow or hung receiver. The price is that the order of
             // delivery is not guaranteed.
             ParameterizedThreadStart start = new ParameterizedThreadStart(sendMsgThread);
-            Thread threadLogger = new Thread(start);
+            Thread sendThread = new Thread(start);
             // A background thread does not keep the process alive, so a send still pending at
             // shutdown may be dropped.
-            threadLogger.IsBackground = true;
-            threadLogger.Priority = ThreadPriority.Highest;
-            threadLogger.Start(sendMessage);
+            sendThread.IsBackground = true;
+            sendThread.Priority = ThreadPriority.Highest;
+            sendThread.Start(sendMessage);
         }
         private struct SendMessage
         {

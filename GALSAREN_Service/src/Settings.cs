@@ -370,12 +370,12 @@ namespace GALSAREN_Service
             RegistryKey subkey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\GALSAREN");
             if (subkey != null)
             {
-                int autoUpdate = 0;
+                int allowInternet = 0;
 
                 if (enabled)
-                    autoUpdate = 1;
+                    allowInternet = 1;
 
-                subkey.SetValue("AllowInternet", autoUpdate, RegistryValueKind.DWord);
+                subkey.SetValue("AllowInternet", allowInternet, RegistryValueKind.DWord);
                 subkey.Close();
             }
 

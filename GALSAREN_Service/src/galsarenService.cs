@@ -367,11 +367,11 @@ namespace GALSAREN_Service
                 }
                 else if (cmd.StartsWith(Cmd.Proxy))
                 {
-                    String reg = cmd.Substring(1);
-                    if (reg == "#NONE#")
+                    String proxy = cmd.Substring(1);
+                    if (proxy == "#NONE#")
                         Settings.setProxy(String.Empty);
                     else
-                        Settings.setProxy(reg);
+                        Settings.setProxy(proxy);
                     autoUpdate.SetProxyServer(Settings.getProxy());
                 }
                 else if (cmd.StartsWith(Cmd.ConfigureFirewall))

@@ -70,28 +70,28 @@ namespace NativeMethods
 
 		public static void MaximizeWindow(string windowTitle)
 		{
-			IntPtr intPtr = FindWindow(null, windowTitle);
-			ShowWindow(intPtr, 3);
+			IntPtr windowHandle = FindWindow(null, windowTitle);
+			ShowWindow(windowHandle, 3);
 		}
 
 		public static void RestoreWindow(string windowTitle)
 		{
-			IntPtr intPtr = FindWindow(null, windowTitle);
-			ShowWindow(intPtr, 9);
+			IntPtr windowHandle = FindWindow(null, windowTitle);
+			ShowWindow(windowHandle, 9);
 		}
 
 		public static void ActivateWindow(string windowTitle)
 		{
-			IntPtr intPtr = FindWindow(null, windowTitle);
-			SetForegroundWindow(intPtr);
+			IntPtr windowHandle = FindWindow(null, windowTitle);
+			SetForegroundWindow(windowHandle);
 		}
 
 		public static NativeWindowPlacement GetPlacement(string windowTitle)
 		{
-			IntPtr intPtr = FindWindow(null, windowTitle);
+			IntPtr windowHandle = FindWindow(null, windowTitle);
 			NativeWindowPlacement result = default(NativeWindowPlacement);
 			result.Length = Marshal.SizeOf((object)result);
-			GetWindowPlacement(intPtr, ref result);
+			GetWindowPlacement(windowHandle, ref result);
 			return result;
 		}
 

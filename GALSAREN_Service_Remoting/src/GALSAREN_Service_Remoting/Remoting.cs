@@ -205,8 +205,8 @@ namespace GALSAREN_Service_Remoting
             {
                 if (isConnected) return;
                 if (clientChannel != null) Disconnect(); // a failed attempt left its channel registered
-                BinaryServerFormatterSinkProvider surrogateProvider = new BinaryServerFormatterSinkProvider();
-                surrogateProvider.TypeFilterLevel = TypeFilterLevel.Low;
+                BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
+                serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
                 BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
                 System.Collections.IDictionary props = new System.Collections.Hashtable();
                 props["name"] = "GALSAREN_REMOTE_CLIENT_" + Guid.NewGuid().ToString();
@@ -214,7 +214,7 @@ namespace GALSAREN_Service_Remoting
                 props["exclusiveAddressUse"] = false;
                 props["authorizedGroup"] = group;            // everyone may connect back to this channel
                 // for serialization/deserialisation between client & server - fixes errors like: uint is not a valid value for this enum or : remote server sends void instead of true/false
-                clientChannel = new IpcChannel(props, clientProvider, surrogateProvider);
+                clientChannel = new IpcChannel(props, clientProvider, serverProvider);
                 ChannelServices.RegisterChannel(clientChannel, false);
                 remoteServer = (IServer)Activator.GetObject(typeof(IServer), "ipc://Media Center Control Service/RemoteServer");
                 remoteServer._login(client);
