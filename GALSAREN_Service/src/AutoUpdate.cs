@@ -54,7 +54,6 @@ namespace GALSAREN_Service
             {
                 appData = appDataDirectory;
                 string[] updateString = getUpdateString();
-                string version = updateString[0];
                 string downloadUrl = updateString[1];
 
                 zipFile = Path.Combine(appData, Path.GetFileName(downloadUrl));
@@ -131,8 +130,7 @@ namespace GALSAREN_Service
                     streamReader.Close();
                     streamReader.Dispose();
 
-                    string[] arr = txt.Split(";".ToCharArray());
-                    return arr;
+                    return txt.Split(";".ToCharArray());
                 }
             }
             catch (Exception ex)

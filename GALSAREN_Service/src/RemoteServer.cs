@@ -84,8 +84,7 @@ namespace GALSAREN_Service
             IChannel[] ch = ChannelServices.RegisteredChannels;
             for (int i = 0; i < ch.Length; i++)
             {
-                IChannel c = ch[i];
-                ChannelServices.UnregisterChannel(c);
+                ChannelServices.UnregisterChannel(ch[i]);
             }
         }
 

@@ -513,9 +513,7 @@ namespace GALSAREN_Service
         private Int32 IsGALSARENServerRunning()
         {
             // count the running instances of the exe
-            Process[] Proc = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(GALSAREN_ExeStr));
-
-            return Proc.Length;
+            return Process.GetProcessesByName(Path.GetFileNameWithoutExtension(GALSAREN_ExeStr)).Length;
         }
 
         private void restartComputer()

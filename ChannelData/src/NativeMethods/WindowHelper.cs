@@ -90,7 +90,7 @@ namespace NativeMethods
 		{
 			IntPtr windowHandle = FindWindow(null, windowTitle);
 			NativeWindowPlacement result = default(NativeWindowPlacement);
-			result.Length = Marshal.SizeOf((object)result);
+			result.Length = Marshal.SizeOf(result);
 			GetWindowPlacement(windowHandle, ref result);
 			return result;
 		}

@@ -46,8 +46,7 @@ namespace GALSAREN_Service
                             server = new UdpClient(listenPort);
                             IPEndPoint ep = new IPEndPoint(IPAddress.Any, listenPort);
                             Console.WriteLine("udp listener: waiting for broadcast");
-                            Byte[] receivedBytes = new Byte[1024];
-                            receivedBytes = server.Receive(ref ep);
+                            Byte[] receivedBytes = server.Receive(ref ep);
                             string receivedData = convertByteArrayToString(receivedBytes);
                             Console.WriteLine("udp listener: received broadcast from {0} :\n {1}\n", ep.ToString(), receivedData);
                             server.Connect(ep);

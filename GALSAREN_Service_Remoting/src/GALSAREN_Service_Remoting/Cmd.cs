@@ -34,7 +34,7 @@ namespace GALSAREN_Service_Remoting
         {
             if ((p_intByte < 0) | (p_intByte > 255))
             {
-                throw new ArgumentOutOfRangeException("p_intByte", (object)p_intByte, "Must be between 1 and 255."); ;
+                throw new ArgumentOutOfRangeException("p_intByte", p_intByte, "Must be between 1 and 255.");
             }
 
             byte[] l_bytBuffer = { (byte)p_intByte };

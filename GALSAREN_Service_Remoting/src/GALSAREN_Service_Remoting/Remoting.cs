@@ -20,7 +20,7 @@ namespace GALSAREN_Service_Remoting
         public static bool ConfigureWindowsAdvFirewall(string serverPath, string servicePath)
         {
             NetFwTypeLib.INetFwPolicy2 fwpolicy2;
-            NetFwTypeLib.INetFwRule msgRule, msgRuleUDP, msgRuleUDPx;
+            NetFwTypeLib.INetFwRule msgRule, msgRuleUDP;
             try
             {
                 fwpolicy2 = (NetFwTypeLib.INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
@@ -48,8 +48,7 @@ namespace GALSAREN_Service_Remoting
                 msgRule.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
                 msgRule.Description = "Allow inbound communication to GALSAREN Server.";
                 msgRule.Direction = NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN;
-                string str = serverPath;
-                msgRule.ApplicationName = str;
+                msgRule.ApplicationName = serverPath;
                 msgRule.Enabled = true;
                 msgRule.InterfaceTypes = "All";
                 msgRule.Name = "GALSAREN Server";
@@ -59,14 +58,13 @@ namespace GALSAREN_Service_Remoting
                 msgRuleUDP.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
                 msgRuleUDP.Description = "Allow inbound communication to GALSAREN Service.";
                 msgRuleUDP.Direction = NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN;
-                string str1 = servicePath;
-                msgRuleUDP.ApplicationName = str1;
+                msgRuleUDP.ApplicationName = servicePath;
                 msgRuleUDP.Enabled = true;
                 msgRuleUDP.InterfaceTypes = "All";
                 msgRuleUDP.Name = "GALSAREN Service";
                 fwpolicy2.Rules.Add(msgRuleUDP);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -87,8 +85,7 @@ namespace GALSAREN_Service_Remoting
         }
         public static bool IsValidIPv4(IPAddress addr)
         {
-            string ipStr = addr.ToString();
-            return IsValidIPv4(ipStr);
+            return IsValidIPv4(addr.ToString());
         }
         /// <summary>Checks if its a local ip.</summary>
         /// <param name="ip">The ip.</param>
