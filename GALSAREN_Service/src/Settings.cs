@@ -112,7 +112,7 @@ namespace GALSAREN_Service
                 return (int)result;
             }
 
-            return 0;
+            return UPDATEACTION_NONE;
         }
 
         public static void setUpdateActions(int updateAction)

@@ -71,13 +71,13 @@ namespace NativeMethods
 		public static void MaximizeWindow(string windowTitle)
 		{
 			IntPtr windowHandle = FindWindow(null, windowTitle);
-			ShowWindow(windowHandle, 3);
+			ShowWindow(windowHandle, (int)WindowShowCommand.Maximize);
 		}
 
 		public static void RestoreWindow(string windowTitle)
 		{
 			IntPtr windowHandle = FindWindow(null, windowTitle);
-			ShowWindow(windowHandle, 9);
+			ShowWindow(windowHandle, (int)WindowShowCommand.Restore);
 		}
 
 		public static void ActivateWindow(string windowTitle)
@@ -103,8 +103,8 @@ namespace NativeMethods
 			}
 			if (Control.IsKeyLocked(Keys.Capital))
 			{
-				KeybdEvent(20, 69, 1u, UIntPtr.Zero);
-				KeybdEvent(20, 69, 3u, UIntPtr.Zero);
+				KeybdEvent((byte)Keys.Capital, 69, 1u, UIntPtr.Zero);
+				KeybdEvent((byte)Keys.Capital, 69, 3u, UIntPtr.Zero);
 			}
 			RestoreWindow(windowTitle);
 			ActivateWindow(windowTitle);
