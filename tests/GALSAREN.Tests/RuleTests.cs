@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GALSAREN.Tests
 {
-    /// <summary>The rules the service's jobs rest on.</summary>
+    /// <summary>The helpers and rules the service rests on.</summary>
     public class RuleTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GALSAREN.Tests
 {
-    /// <summary>The running service's hub, command and discovery jobs, through one service run.</summary>
+    /// <summary>The running service's hub, commands and discovery, through one service run.</summary>
     public class ServiceTests : IClassFixture<ServiceTests.Run>
     {
         public class Run : ServiceRun { }
